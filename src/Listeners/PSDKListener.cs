@@ -285,7 +285,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                             AppLabel = cardInfo.PaymentBrand
                         },
 
-                        Type = p.TransactionType.Value,
+                        Type = (MessageType)p.TransactionType.Value,
                         MerchantType = ConfigurationManager.AppSettings["MerchantType"],
                         Result = (result == AuthorizationResult.Authorized || result == AuthorizationResult.Offline) ? 32 : 0,
                         PrintNormal = sdk_event.Receipt.AsPlainText,
@@ -534,7 +534,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                         TermId = p.TerminalId
                     },
 
-                    Type = p.TransactionType.Value,
+                    Type = (MessageType)p.TransactionType.Value,
                     MerchantType = ConfigurationManager.AppSettings["MerchantType"],
                     Result = (result == AuthorizationResult.Authorized || result == AuthorizationResult.Offline) ? 32 : 0,
                     PrintNormal = p.Receipts[ReceiptType.Merchant].AsPlainText,
