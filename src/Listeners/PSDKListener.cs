@@ -254,6 +254,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                 // then receives no result for this payment.
                 try
                 {
+                    handler_.StoreSale(p.AppSpecificData, p.PaymentId);
                     (long subtotal, long taxAmt) = PSDKHelper.GetTransactionTotal(p);
 
                     ReturnValues values = new ReturnValues
@@ -499,7 +500,7 @@ namespace Peltanex.PSDKIntegration.Listeners
 
                 // The sale is stored before the response is built, so a failure further down does
                 // not undo it.
-                handler_.StoreSale(p.PaymentId, p.AppSpecificData);
+                handler_.StoreSale(p.AppSpecificData, p.PaymentId);
 
                 
                 (long subtotal, long taxAmt) = PSDKHelper.GetTransactionTotal(p);
@@ -515,7 +516,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                     LocalModeData = new LocalModeData
                     {
                         Id = cardInfo.PanFirst2,
-                        Amount = (subtotal * 100).ToString(),
+                        Amount = subtotal.ToString(),
                         VatAmt = taxAmt.ToString(),
                         Ref = p.ReferenceLocalPaymentId,
                         RetRef = p.RetrievalReferenceNumber,
