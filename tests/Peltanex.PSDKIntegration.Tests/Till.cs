@@ -33,8 +33,11 @@ namespace Peltanex.PSDKIntegration.Tests
       {
         File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
       }
-      string config = Path.Combine(Folder, "Peltanex.PSDKIntegration.dll.config");
-      File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "key=\"" + key + "\" value=\"[^\"]*\"", "key=\"" + key + "\" value=\"" + value + "\""));
+      if (key != null)
+      {
+        string config = Path.Combine(Folder, "Peltanex.PSDKIntegration.dll.config");
+        File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "key=\"" + key + "\" value=\"[^\"]*\"", "key=\"" + key + "\" value=\"" + value + "\""));
+      }
       var start = new ProcessStartInfo("dotnet", "Peltanex.PSDKIntegration.dll") { WorkingDirectory = Folder, RedirectStandardOutput = true };
       process = Process.Start(start);
       process.OutputDataReceived += (sender, line) => { lock (output) output.AppendLine(line.Data); };
