@@ -3,6 +3,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
 using Peltanex.PSDKIntegration.Helpers;
 using Peltanex.PSDKIntegration.Models;
 
@@ -27,13 +29,26 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 socket.OnOpen = () =>
                 {
-                    sockets.Add(socket);
+                    // A web page names its origin: only the origins listed in AllowedOrigins may use the terminal.
+                    string origin = socket.ConnectionInfo.Origin;
+                    if (!string.IsNullOrEmpty(origin) && !(ConfigurationManager.AppSettings["AllowedOrigins"] ?? "").Split(',').Contains(origin))
+                    {
+                        socket.Close();
+                        return;
+                    }
+                    lock (sockets)
+                    {
+                        sockets.Add(socket);
+                    }
                     ConsoleHelper.UpdateConsole("New connection: ",
                     "New connection at: " + socket.ConnectionInfo.ClientIpAddress);
                 };
                 socket.OnClose = () =>
                 {
-                    sockets.Remove(socket);
+                    lock (sockets)
+                    {
+                        sockets.Remove(socket);
+                    }
                     ConsoleHelper.UpdateConsole("Connection closed: ",
                     "Connection closed at: " + socket.ConnectionInfo.ClientIpAddress);
                 };
@@ -47,9 +62,12 @@ namespace Peltanex.PSDKIntegration.Listeners
 
         public void TransactionJsonResponse(JObject obj)
         {
-            foreach (var socket in sockets)
+            lock (sockets)
             {
-                socket.Send(obj.ToString());
+                foreach (var socket in sockets)
+                {
+                    socket.Send(obj.ToString());
+                }
             }
         }
 

@@ -19,11 +19,13 @@ namespace Fleck
         Action<string> OnMessage { get; set; }
         ConnectionInfo ConnectionInfo { get; }
         void Send(string message);
+        void Close();
     }
 
     public class ConnectionInfo
     {
         public string ClientIpAddress { get; set; }
+        public string Origin { get; set; }
     }
 
     /// <summary>
@@ -68,7 +70,11 @@ namespace Fleck
             string offered = context.Request.Headers["Sec-WebSocket-Protocol"] ?? "";
             string protocol = offered.Split(',').Select(p => p.Trim()).FirstOrDefault(SupportedSubProtocols.Contains);
             WebSocket socket = (await context.AcceptWebSocketAsync(protocol)).WebSocket;
-            var connection = new WebSocketConnection(socket, context.Request.RemoteEndPoint.Address.ToString());
+            var connection = new WebSocketConnection(socket, new ConnectionInfo
+            {
+                ClientIpAddress = context.Request.RemoteEndPoint.Address.ToString(),
+                Origin = context.Request.Headers["Origin"]
+            });
             config(connection);
             await connection.Run();
         }
@@ -83,10 +89,10 @@ namespace Fleck
         public Action<string> OnMessage { get; set; }
         public ConnectionInfo ConnectionInfo { get; }
 
-        public WebSocketConnection(WebSocket socket, string clientIpAddress)
+        public WebSocketConnection(WebSocket socket, ConnectionInfo connectionInfo)
         {
             this.socket = socket;
-            ConnectionInfo = new ConnectionInfo { ClientIpAddress = clientIpAddress };
+            ConnectionInfo = connectionInfo;
         }
 
         public void Send(string message)
@@ -96,6 +102,18 @@ namespace Fleck
                 lock (socket)
                 {
                     socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, default).GetAwaiter().GetResult();
+                }
+            });
+        }
+
+        /// <summary> Starts the closing handshake; no message of this connection is delivered after it. </summary>
+        public void Close()
+        {
+            Guard(() =>
+            {
+                lock (socket)
+                {
+                    socket.CloseOutputAsync(WebSocketCloseStatus.PolicyViolation, "", default).GetAwaiter().GetResult();
                 }
             });
         }

@@ -37,6 +37,11 @@ namespace Peltanex.PSDKIntegration.Tests
         service.WaitFor("New connection at: 127.0.0.1", from);
       }
       service.WaitFor("Connection closed at: 127.0.0.1", from);
+
+      // A web page with an origin not in AllowedOrigins is closed before its purchase runs.
+      using var page = new Till("http://shop.example");
+      page.Send(0, "1250", "W1");
+      Assert.Null(page.Receive());
     }
 
     [Fact]

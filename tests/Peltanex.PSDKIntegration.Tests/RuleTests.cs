@@ -48,8 +48,11 @@ namespace Peltanex.PSDKIntegration.Tests
         AppSpecificData = "S1", PaymentId = "P1", CardInformation = new CardInformation(), AuthResult = AuthorizationResult.Declined,
         TransactionType = TransactionType.Payment, RequestedAmounts = new AmountTotals { Subtotal = new Decimal(2, 1250), Tax = new Decimal(0) }
       };
-      listener.HandlePaymentCompletedEvent(new PaymentCompletedEvent { Status = StatusCode.STATUS_OK, Payment = declined, Receipt = new Receipt("") });
+      // Neither the event nor the queried payment carries a receipt; the till still gets the result.
+      listener.HandlePaymentCompletedEvent(new PaymentCompletedEvent { Status = StatusCode.STATUS_OK, Payment = declined });
       Assert.Equal(0, (int)sent.Single()["Result"]);
+      listener.HandleTransactionQueryEvent(new TransactionQueryEvent { Status = StatusCode.STATUS_OK, Payments = new List<Payment> { declined } });
+      Assert.Equal(0, (int)sent.Last()["Result"]);
 
       listener.HandlePaymentCompletedEvent(new PaymentCompletedEvent { Status = StatusCode.STATUS_PENDING_FINALIZATION, Payment = declined });
       Assert.True(handler.GetLastTransaction);
@@ -99,6 +102,10 @@ namespace Peltanex.PSDKIntegration.Tests
       public ConnectionInfo ConnectionInfo { get; } = new ConnectionInfo();
 
       public void Send(string message) => sent.Add(JObject.Parse(message));
+
+      public void Close()
+      {
+      }
     }
   }
 }

@@ -73,8 +73,12 @@ namespace Peltanex.PSDKIntegration.Tests
   {
     private readonly ClientWebSocket socket = new ClientWebSocket();
 
-    public Till()
+    public Till(string origin = null)
     {
+      if (origin != null)
+      {
+        socket.Options.SetRequestHeader("Origin", origin);
+      }
       socket.ConnectAsync(new Uri("ws://127.0.0.1:9090"), CancellationToken.None).Wait();
     }
 
@@ -84,7 +88,7 @@ namespace Peltanex.PSDKIntegration.Tests
       socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
     }
 
-    /// <summary> The next message; throws OperationCanceledException when none comes in time. </summary>
+    /// <summary> The next message, or null when the service closes the connection; throws OperationCanceledException when none comes in time. </summary>
     public JObject Receive(int seconds = 10)
     {
       var buffer = new byte[65536];
@@ -94,6 +98,10 @@ namespace Peltanex.PSDKIntegration.Tests
       do
       {
         result = socket.ReceiveAsync(buffer, timeout.Token).GetAwaiter().GetResult();
+        if (result.MessageType == WebSocketMessageType.Close)
+        {
+          return null;
+        }
         message.Write(buffer, 0, result.Count);
       } while (!result.EndOfMessage);
       return JObject.Parse(Encoding.UTF8.GetString(message.ToArray()));
