@@ -31,32 +31,32 @@ namespace Peltanex.PSDKIntegration
             Console.ForegroundColor = ConsoleColor.White;
             Console.Write(startText);
 
-            PaymentSdk payment_sdk_ = new PaymentSdk();
+            PaymentSdk paymentSdk = new PaymentSdk();
 
             // If no device information is available yet, the exception is swallowed and startup
             // continues; the connection is still attempted in RunIntegration.
             try
             {
-                VerifoneSdk.PsdkDeviceInformation info = payment_sdk_.DeviceInformation.Value;
-                payment_sdk_.UseDevice(info, false);
+                PsdkDeviceInformation info = paymentSdk.DeviceInformation.Value;
+                paymentSdk.UseDevice(info, false);
 
             }
-            catch (System.Exception)
+            catch (Exception)
             {
                
             }
 
-            await RunIntegration(payment_sdk_);
+            await RunIntegration(paymentSdk);
         }
 
     /// <summary>
     /// Runs forever: the till listener starts once, and the loop reconnects whenever the handler
     /// reports no connection.
     /// </summary>
-    public static async Task RunIntegration(PaymentSdk payment_sdk_)
+    public static async Task RunIntegration(PaymentSdk paymentSdk)
     {
-      PSDKHandler f_PSDKHandler = new PSDKHandler(payment_sdk_);
-      ExternalListener externalListener = new ExternalListener(f_PSDKHandler);
+      PSDKHandler psdkHandler = new PSDKHandler(paymentSdk);
+      ExternalListener externalListener = new ExternalListener(psdkHandler);
       PSDKListener psdkListener = null;
 
       string reconnect = ConfigurationManager.AppSettings["TerminalReconnectTime"];
@@ -69,11 +69,11 @@ namespace Peltanex.PSDKIntegration
       {
         // Connected is set true by ConnectionStarted after login and false by TearDown, so a new
         // initialisation happens only after a teardown or before the first login.
-        if (!f_PSDKHandler.Connected)
+        if (!psdkHandler.Connected)
         {
           // A fresh PSDKListener is built for each connection attempt and shares the single
           // ExternalListener.
-          psdkListener = new PSDKListener(f_PSDKHandler, externalListener);
+          psdkListener = new PSDKListener(psdkHandler, externalListener);
 
           string deviceAddress = ConfigurationManager.AppSettings["TerminalIpAddress"];
           Console.WriteLine(string.Format("Connecting to terminal with the Ip: {0}\n", deviceAddress));
@@ -83,9 +83,7 @@ namespace Peltanex.PSDKIntegration
             {"DEVICE_CONNECTION_TYPE_KEY", "tcpip"}
           };
 
-          payment_sdk_.InitializeFromValues(psdkListener, initValues);
-          deviceAddress = null;
-          initValues = null;
+          paymentSdk.InitializeFromValues(psdkListener, initValues);
         }
         // With the default of 10 the loop checks the connection every 10,000 ms.
         await Task.Delay(timeToValidateReconnect * 1000);
