@@ -20,7 +20,7 @@ namespace Peltanex.PSDKIntegration
     /// <summary>
     /// Set from the till's type string; any other value makes SessionStarted start nothing.
     /// </summary>
-    private int Type; // 0 = Payment, 1 = Void, 20 = Refund
+    private int Type;
     public bool Connected;
     private string SaleId;
     private string TerminalId;
@@ -28,9 +28,9 @@ namespace Peltanex.PSDKIntegration
     private Dictionary<string, string> StoredPayments;
     private readonly string Currency;
         
-    public PSDKHandler(PaymentSdk payment_sdk_)
+    public PSDKHandler(PaymentSdk paymentSdk)
     {
-      paymentSdk = payment_sdk_;
+      this.paymentSdk = paymentSdk;
       Currency = ConfigurationManager.AppSettings["Currency"];
       StoredPayments = new Dictionary<string, string>();
       Connected = false;
@@ -48,7 +48,7 @@ namespace Peltanex.PSDKIntegration
       credentials.UserId = ConfigurationManager.AppSettings["UserId"];
       credentials.Password = ConfigurationManager.AppSettings["UserPassword"];
       credentials.ShiftNumber = ConfigurationManager.AppSettings["Shift"];
-      Status status = paymentSdk.TransactionManager.LoginWithCredentials(credentials);
+      paymentSdk.TransactionManager.LoginWithCredentials(credentials);
       Connected = true;
     }
 
@@ -58,14 +58,13 @@ namespace Peltanex.PSDKIntegration
     /// </summary>
     public void SessionStarted()
     {
-      if (Type == 0)
+      if (Type == (int)MessageType.Purchase)
       {
         AmountTotals amounts = new AmountTotals();
         // Amounts are in minor units with two decimals, so CurrentAmount 1250 becomes 12.50; VAT
         // is always sent as zero.
         Decimal totalAmount = new Decimal(2, CurrentAmount);
         Decimal totalVatAmount = new Decimal(0);
-        Decimal discountAmount = new Decimal(0);
 
         Decimal ccAmount = new Decimal(2, CurrentAmount);
         Decimal ccVatAmount = new Decimal(0);
@@ -78,12 +77,11 @@ namespace Peltanex.PSDKIntegration
         Payment payment = new Payment() { Currency = Currency, RequestedAmounts = amounts, AppSpecificData = SaleId };
         paymentSdk.TransactionManager.StartPayment(payment);
       }
-      else if (Type == 20)
+      else if (Type == (int)MessageType.Refund)
       {
         AmountTotals amounts = new AmountTotals();
         Decimal totalAmount = new Decimal(2, CurrentAmount);
         Decimal totalVatAmount = new Decimal(0);
-        Decimal discountAmount = new Decimal(0);
 
         Decimal ccAmount = new Decimal(2, CurrentAmount);
         Decimal ccVatAmount = new Decimal(0);
@@ -95,7 +93,7 @@ namespace Peltanex.PSDKIntegration
         Payment payment = new Payment() { Currency = Currency, RequestedAmounts = amounts, AppSpecificData = SaleId };
         paymentSdk.TransactionManager.ProcessRefund(payment);
       }
-      else if (Type == 1)
+      else if (Type == (int)MessageType.Reversal)
       {
         // A void carries no amount; it refers to the value earlier stored for this SaleId through
         // StoreSale, or an empty string if none was stored.
@@ -105,7 +103,7 @@ namespace Peltanex.PSDKIntegration
       }
       CurrentAmount = 0;
       CurrentVatAmount = 0;
-      Type = 0;
+      Type = (int)MessageType.Purchase;
     }
 
     public void Connect(CommerceListener2 listener)
@@ -122,7 +120,7 @@ namespace Peltanex.PSDKIntegration
     public void DisplayDeviceInformation()
     {
       PsdkDeviceInformation? infoMaybe = paymentSdk.DeviceInformation;
-      if (infoMaybe.HasValue == true)
+      if (infoMaybe.HasValue)
       {
         PsdkDeviceInformation info = infoMaybe.Value;
 
@@ -156,7 +154,7 @@ namespace Peltanex.PSDKIntegration
       paymentSdk.TransactionManager.EndSession();
       CurrentAmount = 0;
       CurrentVatAmount = 0;
-      Type = 0;
+      Type = (int)MessageType.Purchase;
     }
 
     /// <summary>
@@ -167,12 +165,11 @@ namespace Peltanex.PSDKIntegration
       paymentSdk.TransactionManager.Abort();
       paymentSdk.TransactionManager.EndSession();
       CurrentAmount = 0;
-      Type = 0;
+      Type = (int)MessageType.Purchase;
     }
 
     public void TearDown()
     {
-      TransactionManager trManager = this.paymentSdk.TransactionManager;
       paymentSdk.TearDown();
       Connected = false;
     }
@@ -196,7 +193,7 @@ namespace Peltanex.PSDKIntegration
     public void RequestInput(UserInputEventResponse response)
     {
       ConsoleHelper.UpdateConsole("AmountAdjustedEvent", "Success.\n");
-      var status = paymentSdk.TransactionManager.SendInputResponse(response);
+      paymentSdk.TransactionManager.SendInputResponse(response);
     }
 
     public void RespondCommerceEvent(CommerceResponse e)
@@ -220,9 +217,8 @@ namespace Peltanex.PSDKIntegration
       query.IsQueryingLastTransaction = true;
       query.ShiftId = ConfigurationManager.AppSettings["Shift"];
 
-      var isReportSupported = paymentSdk.TransactionManager.ReportManager.IsCapable("TRANSACTION_QUERY_CAPABILITY");
       GetLastTransaction = false;
-      var status = paymentSdk.TransactionManager.ReportManager.QueryTransactions(query);
+      paymentSdk.TransactionManager.ReportManager.QueryTransactions(query);
     }
 
     /// <summary>
@@ -240,10 +236,9 @@ namespace Peltanex.PSDKIntegration
 
       if (paymentSdk.TransactionManager.State == TransactionManagerState.IDLE)
       {
-        var status = paymentSdk.TransactionManager.StartSession(transaction);
+        paymentSdk.TransactionManager.StartSession(transaction);
       }
-      else if ((paymentSdk.TransactionManager.State == TransactionManagerState.NOT_LOGGED_IN) ||
-               (paymentSdk.TransactionManager.State == TransactionManagerState.NOT_LOGGED_IN))
+      else if (paymentSdk.TransactionManager.State == TransactionManagerState.NOT_LOGGED_IN)
       {
         ConnectionStarted();
       }

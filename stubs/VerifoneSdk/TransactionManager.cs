@@ -44,8 +44,6 @@ namespace VerifoneSdk
             this.manager = manager;
         }
 
-        public bool IsCapable(string capability) => capability == "TRANSACTION_QUERY_CAPABILITY";
-
         /// <summary> Answers with the last completed payment, or not OK and no payments. </summary>
         public Status QueryTransactions(TransactionQuery query)
         {
