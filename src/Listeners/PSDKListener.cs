@@ -16,15 +16,15 @@ namespace Peltanex.PSDKIntegration.Listeners
     public class PSDKListener : CommerceListener2
     {
         private readonly PSDKHandler handler_;
-        private readonly ExternalListener tcpListener_;
+        private readonly ExternalListener externalListener_;
 
         /// <summary>
         /// Both dependencies are stored as given; every handler dereferences them, so neither may
         /// be null.
         /// </summary>
-        public PSDKListener(PSDKHandler handler, ExternalListener tcpListener) {
+        public PSDKListener(PSDKHandler handler, ExternalListener externalListener) {
             handler_ = handler;
-            tcpListener_ = tcpListener;
+            externalListener_ = externalListener;
         }
 
         public override void HandleAmountAdjustedEvent(AmountAdjustedEvent sdk_event)
@@ -47,9 +47,9 @@ namespace Peltanex.PSDKIntegration.Listeners
                 ConsoleHelper.UpdateConsole("AmountAdjustedEvent: ", "Failure.\n");
             }
             // Type and Message may be null, so "(null)" is logged in their place.
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -67,7 +67,7 @@ namespace Peltanex.PSDKIntegration.Listeners
             // an empty value.
             string type = sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -81,9 +81,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("BasketEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -97,9 +97,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("CardInformationReceivedEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -113,9 +113,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("CommerceEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -129,16 +129,16 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("DeviceManagementEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
         /// <summary>
         /// Vitals events are ignored entirely and are not even logged.
         /// </summary>
-        public override void HandleDeviceVitalsInformationEvent(DeviceVitalsInformationEvent @event)
+        public override void HandleDeviceVitalsInformationEvent(DeviceVitalsInformationEvent sdk_event)
         {
         }
 
@@ -152,9 +152,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("HostAuthorizationEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -168,9 +168,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("HostFinalizeTransactionEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -184,9 +184,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("LoyaltyReceivedEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -211,7 +211,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                     if (!handler_.PaymentProcessing())
                     {
                         ConnectionLostOrFailed error = new ConnectionLostOrFailed(4, "Connection to payment terminal lost.", true);
-                        tcpListener_.TransactionJsonResponse(JObject.FromObject(error));
+                        externalListener_.TransactionJsonResponse(JObject.FromObject(error));
                     }
 
                     // Teardown runs after the error message is sent, so the till can still be
@@ -224,9 +224,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("NotificationEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -244,7 +244,6 @@ namespace Peltanex.PSDKIntegration.Listeners
                 // complete even if building the JSON throws below.
                 handler_.PaymentComplete();
 
-                Transaction transaction = sdk_event.Transaction;
                 Payment p = sdk_event.Payment;
                 // AuthResult is read with Value, so a payment with no authorization result throws
                 // here, outside the try block.
@@ -302,7 +301,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                     
 
                     JObject jsonResponse = JObject.FromObject(values);
-                    tcpListener_.TransactionJsonResponse(jsonResponse);
+                    externalListener_.TransactionJsonResponse(jsonResponse);
                 } catch (Exception e)
                 {
                     // The message and stack trace are joined with no separator.
@@ -321,13 +320,13 @@ namespace Peltanex.PSDKIntegration.Listeners
                 handler_.AbortPayment();
 
                 JObject jsonResponse = JObject.FromObject(new TransactionNotification(5));
-                tcpListener_.TransactionJsonResponse(jsonResponse);
+                externalListener_.TransactionJsonResponse(jsonResponse);
 
                 ConsoleHelper.UpdateConsole("PaymentCompletedEvent: ", "Payment Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -340,7 +339,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                 foreach (KeyValuePair<ReceiptType, Receipt> pair in sdk_event.Receipts)
                 {
                     JObject jsonResponse = JObject.FromObject(new PrintMerchantReceipt(6, pair.Value.AsPlainText));
-                    tcpListener_.TransactionJsonResponse(jsonResponse);
+                    externalListener_.TransactionJsonResponse(jsonResponse);
                 }
 
                 ConsoleHelper.UpdateConsole("PrintEvent: ", "Success.\n");
@@ -349,9 +348,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("PrintEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -365,9 +364,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("ReceiptDeliveryMethodEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -381,9 +380,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("ReconciliationEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -397,9 +396,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("ReconciliationsListEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -436,9 +435,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("StoredValueCardEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -458,7 +457,7 @@ namespace Peltanex.PSDKIntegration.Listeners
                 {
                     // Notification code 4 carries the terminal's message text to the till.
                     JObject jsonResponse = JObject.FromObject(new TransactionNotification(4, sdk_event.Message));
-                    tcpListener_.TransactionJsonResponse(jsonResponse);
+                    externalListener_.TransactionJsonResponse(jsonResponse);
 
                 } else if(sdk_event.Type == "LOGIN_COMPLETED")
                 {
@@ -469,16 +468,14 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("TransactionEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
         public override void HandleTransactionQueryEvent(TransactionQueryEvent sdk_event)
         {
-            Transaction t = sdk_event.Transaction;
-            
             // The result is used only when the query returns exactly one payment; none or several
             // are treated as failure.
             Payment p = sdk_event.Payments.Count == 1 ? sdk_event.Payments[0] : null;
@@ -550,15 +547,15 @@ namespace Peltanex.PSDKIntegration.Listeners
                 
                 JObject jsonResponse = JObject.FromObject(values);
                 
-                tcpListener_.TransactionJsonResponse(jsonResponse);
+                externalListener_.TransactionJsonResponse(jsonResponse);
             }
             else
             {
                 ConsoleHelper.UpdateConsole("TransactionQueryEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
 
@@ -580,9 +577,9 @@ namespace Peltanex.PSDKIntegration.Listeners
             {
                 ConsoleHelper.UpdateConsole("UserInputEvent: ", "Failure.\n");
             }
-            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type.ToString();
+            string type = sdk_event.Type == null ? "(null)" : sdk_event.Type;
             string status = sdk_event.Status.ToString();
-            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message.ToString();
+            string message = sdk_event.Message == null ? "(null)" : sdk_event.Message;
             ConsoleHelper.UpdateConsoleWithEvent(status, type, message);
         }
     }

@@ -74,7 +74,6 @@ namespace VerifoneSdk
     public class PaymentCompletedEvent : CommerceEvent
     {
         public Payment Payment { get; set; }
-        public Transaction Transaction { get; set; }
         public Receipt Receipt { get; set; }
     }
 
@@ -85,7 +84,6 @@ namespace VerifoneSdk
 
     public class TransactionQueryEvent : CommerceEvent
     {
-        public Transaction Transaction { get; set; }
         public List<Payment> Payments { get; set; }
     }
 

@@ -245,7 +245,7 @@ namespace VerifoneSdk
 
         private void Refuse(Payment payment, StatusCode status, string message)
         {
-            var refused = new PaymentCompletedEvent { Status = status, Type = "PAYMENT_COMPLETED", Message = message, Payment = payment, Transaction = Transaction };
+            var refused = new PaymentCompletedEvent { Status = status, Type = "PAYMENT_COMPLETED", Message = message, Payment = payment };
             Sdk.Post(refused.Type, l => l.HandlePaymentCompletedEvent(refused));
         }
 
@@ -278,7 +278,7 @@ namespace VerifoneSdk
             var done = new PaymentCompletedEvent
             {
                 Status = StatusCode.STATUS_OK, Type = "PAYMENT_COMPLETED", Message = "Approved",
-                Payment = payment, Transaction = Transaction, Receipt = payment.Receipts[ReceiptType.Merchant]
+                Payment = payment, Receipt = payment.Receipts[ReceiptType.Merchant]
             };
             Sdk.Post(done.Type, l => l.HandlePaymentCompletedEvent(done));
         }
