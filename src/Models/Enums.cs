@@ -21,7 +21,7 @@ namespace Peltanex.PSDKIntegration.Models
         /// <summary> Cancel a pending request. </summary>
         CancelRequest = 5,
 
-        /// <summary> ErrorMsg_ </summary>
+        /// <summary> Error message. </summary>
         ErrorMessage = 10,
 
         /// <summary> Refund transaction. </summary>
