@@ -45,7 +45,7 @@ namespace VerifoneSdk
         }
 
         /// <summary> Answers with the last completed payment, or not OK and no payments. </summary>
-        public Status QueryTransactions(TransactionQuery query)
+        public void QueryTransactions(TransactionQuery query)
         {
             Payment last = query.IsQueryingLastTransaction ? manager.LastCompleted() : null;
             var found = new TransactionQueryEvent
@@ -56,7 +56,6 @@ namespace VerifoneSdk
                 Payments = last != null ? new List<Payment> { last } : new List<Payment>()
             };
             manager.Sdk.Post(found.Type, l => l.HandleTransactionQueryEvent(found));
-            return new Status(found.Status, found.Type, found.Message);
         }
     }
 
@@ -80,24 +79,24 @@ namespace VerifoneSdk
             ReportManager = new ReportManager(this);
         }
 
-        public Status LoginWithCredentials(LoginCredentials credentials)
+        public void LoginWithCredentials(LoginCredentials credentials)
         {
             PaymentSdk.Log("LoginWithCredentials " + credentials.UserId);
             bool ok = !string.IsNullOrEmpty(credentials.UserId) && !string.IsNullOrEmpty(credentials.Password);
             State = ok ? TransactionManagerState.IDLE : TransactionManagerState.FAILED_LOGIN;
-            return Notify("LOGIN_COMPLETED", ok ? StatusCode.STATUS_OK : StatusCode.STATUS_FAILURE,
+            Notify("LOGIN_COMPLETED", ok ? StatusCode.STATUS_OK : StatusCode.STATUS_FAILURE,
                 ok ? "Logged in" : "Login refused");
         }
 
-        public Status StartSession(Transaction transaction)
+        public void StartSession(Transaction transaction)
         {
             PaymentSdk.Log("StartSession");
             if (State != TransactionManagerState.IDLE || Transaction != null)
             {
-                return new Status(StatusCode.STATUS_FAILURE, "SESSION_STARTED", "Terminal busy or not logged in");
+                return;
             }
             Transaction = transaction;
-            return Notify("SESSION_STARTED", StatusCode.STATUS_OK, "Session started");
+            Notify("SESSION_STARTED", StatusCode.STATUS_OK, "Session started");
         }
 
         public void EndSession()
@@ -161,14 +160,14 @@ namespace VerifoneSdk
         }
 
         /// <summary> A non-empty password lets the waiting refund or void go on; an empty one refuses it. </summary>
-        public Status SendInputResponse(UserInputEventResponse response)
+        public void SendInputResponse(UserInputEventResponse response)
         {
             PaymentSdk.Log("SendInputResponse");
             Payment payment = waitingForPassword;
             waitingForPassword = null;
             if (payment == null)
             {
-                return new Status(StatusCode.STATUS_FAILURE, "USER_INPUT", "No input was asked for");
+                return;
             }
             if (string.IsNullOrEmpty(response.Given?.Value))
             {
@@ -193,7 +192,6 @@ namespace VerifoneSdk
                     Complete(payment);
                 }
             }
-            return new Status(StatusCode.STATUS_OK, "USER_INPUT", "Input taken");
         }
 
         /// <summary> Cancels a payment still waiting for its card. </summary>
@@ -236,11 +234,10 @@ namespace VerifoneSdk
             State = TransactionManagerState.NOT_LOGGED_IN;
         }
 
-        private Status Notify(string type, StatusCode status, string message)
+        private void Notify(string type, StatusCode status, string message)
         {
             var notice = new TransactionEvent { Status = status, Type = type, Message = message };
             Sdk.Post(type, l => l.HandleTransactionEvent(notice));
-            return new Status(status, type, message);
         }
 
         private void Refuse(Payment payment, StatusCode status, string message)
